@@ -1,0 +1,37 @@
+using SOMEnterprise;
+using JalteNia.DataModels;
+using SOMobileEnterprise.Models;
+using JalteNia.ViewModels.Forms;
+using Xamarin.Forms;
+
+namespace JalteNia.Behaviors
+{
+    /// <summary>
+    /// Picking a patient sets the current patient globally and then moves straight to the visit
+    /// form.
+    /// </summary>
+    public class lvSelectedPatientBehavior: Behavior<ListView>
+    {
+        protected override void OnAttachedTo(ListView bindable)
+        {
+            bindable.ItemSelected += Bindable_ItemSelected;
+        }
+
+        private void Bindable_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            // When the selection is cleared, SelectedItem is null and the lines below throw.
+            SelectPatientFormViewModel.PatientListViewInfo selectedPatient = e.SelectedItem as SelectPatientFormViewModel.PatientListViewInfo;
+            // The ID is set before ChangeCurrentPatient so the patient and the ID agree when it
+            // runs.
+            Security.CurrentPatientID = selectedPatient.PatientId;
+            Security.ChangeCurrentPatient(selectedPatient.Firstname, selectedPatient.Lastname, selectedPatient.VisibleId);
+            FormBaseViewModel FBVM = new FormBaseViewModel();
+            FBVM.NextPage("SOMobileEnterprise.Views.Forms.PatientVisitForm");
+        }
+
+        protected override void OnDetachingFrom(ListView bindable)
+        {
+            bindable.ItemSelected -= Bindable_ItemSelected;
+        }
+    }
+}

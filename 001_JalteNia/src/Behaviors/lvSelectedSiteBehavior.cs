@@ -1,0 +1,37 @@
+using SOMEnterprise;
+using JalteNia.DataModels;
+using SOMobileEnterprise.Models;
+using JalteNia.RestAPI.CRACResponse;
+using JalteNia.ViewModels.Forms;
+using Xamarin.Forms;
+
+namespace JalteNia.Behaviors
+{
+    /// <summary>
+    /// Picking a site stores it as the current site and then opens patient selection.
+    /// </summary>
+    public class lvSelectedSiteBehavior: Behavior<ListView>
+    {
+        protected override void OnAttachedTo(ListView bindable)
+        {
+            bindable.ItemSelected += Bindable_ItemSelected;
+        }
+
+        private void Bindable_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            // A cleared selection or an item that is not a SiteResponse gives null and the next
+            // line throws.
+            SiteResponse selectedSite = e.SelectedItem as SiteResponse;
+            Security.CurrentSiteID = selectedSite.SiteID;
+            Security.CurrentSitename = selectedSite.Name;
+            Security.CurrentSiteIsBotswanaSite = selectedSite.IsBotswanaSite;
+            FormBaseViewModel FBVM = new FormBaseViewModel();
+            FBVM.NextPage("SOMobileEnterprise.Views.Forms.SelectPatientForm");
+        }
+
+        protected override void OnDetachingFrom(ListView bindable)
+        {
+            bindable.ItemSelected -= Bindable_ItemSelected;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Linq;
+using SQLiteNetExtensions.Extensions;
+using BriviDor;
+using JalteNia.DataModels.Models;
+
+
+namespace JalteNia.DataModels.ModelMethods
+{
+    public class UserMethods : BaseModelMethods<User>
+    {
+        /// <summary>
+        /// Matches on both username and SOEURL, so one username can exist once per site. Returns
+        /// null when nothing matches.
+        /// </summary>
+        public User GetByUsernameAndSite(string username, string soeURL)
+        {
+            lock (Dal.dbLock)
+            {
+                User user = Dal
+                    .Conn
+                    .GetAllWithChildren<User>(x => x.Username == username && x.SOEURL == soeURL, true)
+                    .FirstOrDefault();
+                return user;
+            }
+        }
+    }
+}
