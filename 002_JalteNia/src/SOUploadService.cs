@@ -30,6 +30,8 @@ namespace JalteNia
         public const string SILENT_CHANNEL_ID = "com.miteren.SOMHorizon";
         public const string SILENT_CHANNEL_NAME = "SOMobileEnterprise";
 
+        readonly RestAPI.CRACMethods CRACMethods = new RestAPI.CRACMethods();
+
         public override IBinder OnBind(Intent intent)
         {
             return null;

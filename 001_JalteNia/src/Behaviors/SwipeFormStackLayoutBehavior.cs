@@ -3,7 +3,6 @@ using SOMobileEnterprise.Models;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.AppleSpecific;
 
 namespace JalteNia.Behaviors
 {

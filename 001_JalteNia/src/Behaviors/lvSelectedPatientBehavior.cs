@@ -26,7 +26,7 @@ namespace JalteNia.Behaviors
             Security.CurrentPatientID = selectedPatient.PatientId;
             Security.ChangeCurrentPatient(selectedPatient.Firstname, selectedPatient.Lastname, selectedPatient.VisibleId);
             FormBaseViewModel FBVM = new FormBaseViewModel();
-            FBVM.NextPage("SOMobileEnterprise.Views.Forms.PatientVisitForm");
+            FBVM.NextPage("JalteNia.Views.Forms.PatientVisitForm");
         }
 
         protected override void OnDetachingFrom(ListView bindable)

@@ -1,7 +1,7 @@
 using SOMEnterprise;
 using JalteNia.DataModels;
 using SOMobileEnterprise.Models;
-using JalteNia.RestAPI.CRACResponse;
+using static JalteNia.RestAPI.CRACResponse;
 using JalteNia.ViewModels.Forms;
 using Xamarin.Forms;
 
@@ -26,7 +26,7 @@ namespace JalteNia.Behaviors
             Security.CurrentSitename = selectedSite.Name;
             Security.CurrentSiteIsBotswanaSite = selectedSite.IsBotswanaSite;
             FormBaseViewModel FBVM = new FormBaseViewModel();
-            FBVM.NextPage("SOMobileEnterprise.Views.Forms.SelectPatientForm");
+            FBVM.NextPage("JalteNia.Views.Forms.SelectPatientForm");
         }
 
         protected override void OnDetachingFrom(ListView bindable)

@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BriviDor;
+using SOMEnterprise;
 
 namespace JalteNia.Localization
 {
@@ -30,7 +30,7 @@ namespace JalteNia.Localization
         {
             if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS || Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android)
             {
-                ci = BriviDor.Device.GetCurrentCultureInfo();
+                ci = SOMEnterprise.Device.GetCurrentCultureInfo();
             }
         }
 

@@ -5,7 +5,7 @@ using SQLiteNetExtensions;
 using SQLiteNetExtensions.Extensions;
 using JalteNia.DataModels.Models;
 using JalteNia.DataModels.ModelMethods;
-using BriviDor;
+using SOMEnterprise;
 using System.Linq;
 
 namespace JalteNia.DataModels.ModelMethods

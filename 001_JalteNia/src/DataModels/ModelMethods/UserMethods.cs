@@ -1,6 +1,6 @@
 using System.Linq;
 using SQLiteNetExtensions.Extensions;
-using BriviDor;
+using SOMEnterprise;
 using JalteNia.DataModels.Models;
 
 

@@ -1,5 +1,5 @@
 using SQLiteNetExtensions.Attributes;
-using BriviDor;
+using SOMEnterprise;
 
 namespace JalteNia.DataModels.Models
 {

@@ -1,6 +1,6 @@
 using SQLite;
-using BriviDor;
-using BriviDor.Security;
+using SOMEnterprise;
+using static SOMEnterprise.Security;
 
 namespace JalteNia.DataModels.Models
 {

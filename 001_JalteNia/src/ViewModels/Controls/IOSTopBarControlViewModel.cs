@@ -1,7 +1,6 @@
 using SOMobileEnterprise.Models;
 
 using Xamarin.Forms;
-using SOMEnterprise.Ux;
 
 namespace JalteNia.ViewModels.Controls
 {

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using SOMEnterprise;
 using JalteNia.Localization;
 using SOMobileEnterprise.Models;
-using JalteNia.RestAPI.CRACResponse;
+using static JalteNia.RestAPI.CRACResponse;
 using JalteNia.Views;
 using JalteNia.Views.Forms;
 
@@ -111,7 +111,7 @@ namespace JalteNia.ViewModels.Forms
                 IsPatientSearchError = false;
                 // move to filter and sort patient for this site page
                 SOMEnterprise.Security.CurrentSearchTerm = PatientSearch;
-                NextPage("SOMobileEnterprise.Views.Forms.SelectPatientForm");
+                NextPage("JalteNia.Views.Forms.SelectPatientForm");
             }
             ShowActivityIndicator = false;
 
@@ -134,7 +134,7 @@ namespace JalteNia.ViewModels.Forms
             ShowActivityIndicator = true;
             // Move to the SelectSite Form without a search term
             SOMEnterprise.Security.CurrentSearchTerm = "";
-            NextPage("SOMobileEnterprise.Views.Forms.SelectSiteForm");
+            NextPage("JalteNia.Views.Forms.SelectSiteForm");
             ShowActivityIndicator = false;
         }
 
@@ -157,7 +157,7 @@ namespace JalteNia.ViewModels.Forms
         public void GoToLoginPage(object p)
         {
             Application.Current.MainPage = new MainPage();
-            NextDetailPage("SOMobileEnterprise.Views.LoginPage");
+            NextDetailPage("JalteNia.Views.LoginPage");
         }
     }
 }

@@ -8,7 +8,7 @@ using SOMEnterprise;
 using Xamarin.Forms;
 using SOMobileEnterprise.Models;
 using JalteNia.Localization;
-using JalteNia.RestAPI.CRACResponse;
+using static JalteNia.RestAPI.CRACResponse;
 using Plugin.Media.Abstractions;
 using JalteNia.DataModels.Models.FormModels;
 using JalteNia.Views;
@@ -56,7 +56,7 @@ namespace JalteNia.ViewModels.Forms
             else
             {
                 Application.Current.MainPage = new MainPage();
-                NextDetailPage("SOMobileEnterprise.Views.LoginPage");
+                NextDetailPage("JalteNia.Views.LoginPage");
             }
         }
 

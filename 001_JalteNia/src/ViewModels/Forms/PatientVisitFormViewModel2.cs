@@ -3,7 +3,7 @@ using System;
 using SOMEnterprise;
 using JalteNia.Localization;
 using SOMobileEnterprise.Models;
-using JalteNia.RestAPI.CRACResponse;
+using static JalteNia.RestAPI.CRACResponse;
 using JalteNia.DataModels.Models.FormModels;
 using System.Timers;
 using Xamarin.Forms;

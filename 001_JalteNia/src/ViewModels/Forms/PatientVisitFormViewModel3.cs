@@ -5,7 +5,7 @@ using System.Linq;
 using SOMEnterprise;
 using JalteNia.Localization;
 using SOMobileEnterprise.Models;
-using JalteNia.RestAPI.CRACResponse;
+using static JalteNia.RestAPI.CRACResponse;
 using JalteNia.DataModels.Models.FormModels;
 using Xamarin.Forms;
 using System.Windows.Input;

@@ -4,7 +4,7 @@ using SOMEnterprise;
 using Xamarin.Forms;
 using SOMobileEnterprise.Models;
 using JalteNia.Localization;
-using JalteNia.RestAPI.CRACResponse;
+using static JalteNia.RestAPI.CRACResponse;
 
 namespace JalteNia.ViewModels.Forms
 {
@@ -46,7 +46,7 @@ namespace JalteNia.ViewModels.Forms
         }
         private async void OpenXrayForm()
         {
-            string formToGo = "SOMobileEnterprise.Views.Forms.XrayFormPage";
+            string formToGo = "JalteNia.Views.Forms.XrayFormPage";
             NextPage(formToGo);
         }
 

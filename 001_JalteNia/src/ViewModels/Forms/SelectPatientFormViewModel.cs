@@ -7,7 +7,7 @@ using SOMEnterprise;
 using Xamarin.Forms;
 using JalteNia.Localization;
 using SOMobileEnterprise.Models;
-using JalteNia.RestAPI.CRACResponse;
+using static JalteNia.RestAPI.CRACResponse;
 
 namespace JalteNia.ViewModels.Forms
 {
@@ -181,7 +181,7 @@ namespace JalteNia.ViewModels.Forms
             // returns.
             Patients = new ObservableCollection<PatientListViewInfo>();
 
-            List<PatientResponse> pResponse = await SOMEnterprise.CRACMethods.PatientRequest(SOMEnterprise.Security.CurrentUser, SOMEnterprise.Security.CurrentSearchTerm);
+            List<PatientResponse> pResponse = await new JalteNia.RestAPI.CRACMethods().PatientRequest(SOMEnterprise.Security.CurrentUser, SOMEnterprise.Security.CurrentSearchTerm);
 
             // A null response, as well as an empty one, is shown as an empty list.
             if (pResponse != null && pResponse.Count > 0)

@@ -10,7 +10,6 @@ using JalteNia.ViewModels;
 using System.Collections.ObjectModel;
 using static JalteNia.RestAPI.CRACResponse;
 using SOMEnterprise;
-using SOMEnterprise.Ux;
 using SOMobileEnterprise.Models;
 
 namespace JalteNia.ViewModels.Forms
@@ -59,7 +58,7 @@ namespace JalteNia.ViewModels.Forms
         {
             this.ShowActivityIndicator = true;
             Sites = new ObservableCollection<SiteResponse>();
-             List<SiteResponse> sites = await SOMEnterprise.CRACMethods.SiteRequest(Security.CurrentUser);
+             List<SiteResponse> sites = await new JalteNia.RestAPI.CRACMethods().SiteRequest(Security.CurrentUser);
             // Sorted by name for display. A null result from the request leaves the list empty.
             sites = sites?.OrderBy(x => x.Name).ToList();
             if(sites!=null)

@@ -1,6 +1,6 @@
 using SQLite;
 using SQLiteNetExtensions.Extensions;
-using BriviDor;
+using SOMEnterprise;
 using JalteNia.DataModels.Models.FormModels;
 using JalteNia.DataModels.ModelMethods;
 

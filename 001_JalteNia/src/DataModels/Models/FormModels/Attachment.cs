@@ -3,7 +3,7 @@ using SQLite;
 using SQLiteNetExtensions;
 using SQLiteNetExtensions.Attributes;
 using System.IO;
-using BriviDor;
+using SOMEnterprise;
 
 namespace JalteNia.DataModels.Models.FormModels
 {

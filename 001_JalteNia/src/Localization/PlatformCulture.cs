@@ -1,0 +1,13 @@
+namespace JalteNia.Localization
+{
+    // A platform culture name such as "xx-YY" split into its language part.
+    public class PlatformCulture
+    {
+        public PlatformCulture(string platformCultureString)
+        {
+            LanguageCode = platformCultureString.Split('-')[0];
+        }
+
+        public string LanguageCode { get; private set; }
+    }
+}

@@ -1,0 +1,8 @@
+using SOMobileEnterprise.Models;
+
+namespace JalteNia.ViewModels
+{
+    public class MainMenuPageViewModel : FormBaseViewModel
+    {
+    }
+}

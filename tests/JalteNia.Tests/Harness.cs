@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android;
+using Android.Content;
+using JalteNia.DataModels.Models;
+using JalteNia.DataModels.Models.FormModels;
+using JalteNia.Droid;
+using Microsoft.AspNetCore.Builder;
+using SOMEnterprise;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace JalteNia.Tests
+{
+    // Runs the app as the launcher starts it, in a home folder of its own, against the server replacement.
+    public static class Harness
+    {
+        public static readonly string Home = Directory.CreateTempSubdirectory("jaltenia-tests").FullName;
+        public static readonly string Store = Path.Combine(Home, "server");
+        static WebApplication server;
+        public static string ServerUrl;
+
+        static Harness()
+        {
+            Environment.SetEnvironmentVariable("HOME", Home);
+            server = CracServer.Server.Build(new[] { "--urls", "http://127.0.0.1:0", "--store", Store, "--Logging:LogLevel:Default", "Warning" });
+            server.StartAsync().Wait();
+            ServerUrl = server.Urls.First() + "/";
+        }
+
+        // A clean database (a new one in the first run), the app started by MainActivity, the start-time upload pass over, and the
+        // stored server address pointed at the replacement.
+        public static void Start(bool pointAtServer = true)
+        {
+            if (Application.Current != null)
+                lock (Dal.dbLock)
+                {
+                    Dal.Conn.DeleteAll<Attachment>();
+                    Dal.Conn.DeleteAll<XrayForm>();
+                    Dal.Conn.DeleteAll<PatientVisitForm>();
+                    Dal.Conn.DeleteAll<User>();
+                }
+            Plugin.Connectivity.CrossConnectivity.ChangeConnectionTypes(Plugin.Connectivity.Abstractions.ConnectionType.WiFi);
+            Environment.SetEnvironmentVariable("MEDIA_STANDIN_FILE", null);
+            var context = Android.App.Application.Context;
+            context.StartActivity(new Intent(context, typeof(MainActivity)));
+            Assert.True(StandIn.WaitForServicesToStop(TimeSpan.FromSeconds(30)));
+            if (!pointAtServer)
+                return;
+            var setting = Dal.Settings.GetSettings();
+            setting.SOEURL = ServerUrl;
+            Dal.Settings.SaveChanges(setting);
+        }
+
+        // The page on screen: the current page of the navigation shown (in the flyout's detail, if any).
+        public static Page Shown
+        {
+            get
+            {
+                Page page = Application.Current.MainPage;
+                if (page is FlyoutPage flyout)
+                    page = flyout.Detail;
+                return page is NavigationPage nav ? nav.CurrentPage : page;
+            }
+        }
+
+        public static T Wait<T>(Func<T> value, int seconds = 10)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            T v;
+            while (((v = value()) == null || v.Equals(default(T)) || v.Equals(false)) && DateTime.UtcNow < end)
+                Thread.Sleep(50);
+            return v;
+        }
+
+        public static T WaitShown<T>() where T : Page
+        {
+            var page = Wait(() => Shown as T);
+            Assert.NotNull(page);
+            return page;
+        }
+
+        public static IEnumerable<Element> All(Element root)
+        {
+            yield return root;
+            foreach (var child in ((IElementController)root).LogicalChildren)
+                foreach (var e in All(child))
+                    yield return e;
+        }
+
+        public static T Find<T>(Element root, Func<T, bool> match = null) where T : Element
+            => All(root).OfType<T>().First(e => match == null || match(e));
+
+        public static dynamic Model(Page page) => page.BindingContext;
+
+        // Logs in through LoginPage, reached from InitialOptionsPage as the user does.
+        public static void Login(string username, string password)
+        {
+            Model(WaitShown<Views.InitialOptionsPage>()).NextDetailPageCommand.Execute("JalteNia.Views.LoginPage");
+            var login = WaitShown<Views.LoginPage>();
+            Model(login).Username = username;
+            Model(login).Password = password;
+            Model(login).TryLoginCommand.Execute(null);
+        }
+    }
+}
