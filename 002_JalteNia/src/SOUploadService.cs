@@ -277,14 +277,6 @@ namespace JalteNia
 
         void StopUploadService()
         {
-            try
-            {
-                // The lock was already released by StartUploadProcess, so this second release is
-                // wrapped to swallow any exception it throws.
-                Dal.uploadLock.Release();
-            }
-            catch (System.Exception) { }
-
             VSAppCenter.TrackEvent("Stop Upload Service", new Dictionary<string, string>());
             StopSelf();
             // StopSelf stops this instance. The device call also stops the service by intent

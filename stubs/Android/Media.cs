@@ -34,10 +34,16 @@ namespace Java.Util
     public class Locale : Java.Lang.Object
     {
         readonly string name;
+        static Locale chosen;
         Locale(string name) { this.name = name; }
+        public Locale(string language, string country) : this(language.ToLowerInvariant() + "_" + country.ToUpperInvariant()) { }
 
-        // The device locale: the system's, untouched by the .NET culture the app sets.
-        public static Locale Default => new Locale(CultureInfo.InstalledUICulture.Name is var n && n != "" ? n.Replace('-', '_') : "en_US");
+        // The device locale: the system's, untouched by the .NET culture the app sets, or the one the user set.
+        public static Locale Default
+        {
+            get => chosen ?? new Locale(CultureInfo.InstalledUICulture.Name is var n && n != "" ? n.Replace('-', '_') : "en_US");
+            set => chosen = value;
+        }
         public override string ToString() => name;
     }
 }

@@ -58,7 +58,7 @@ namespace Android
                 {
                     var now = DateTime.UtcNow;
                     var idle = services.Count == 0 && stopped >= stops;
-                    if (!idle || started != seen)
+                    if (!idle || started != seen || idleSince == DateTime.MaxValue)
                     {
                         idleSince = idle ? now : DateTime.MaxValue;
                         seen = started;

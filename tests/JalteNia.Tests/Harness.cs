@@ -107,5 +107,39 @@ namespace JalteNia.Tests
             Model(login).Password = password;
             Model(login).TryLoginCommand.Execute(null);
         }
+
+        // Queues a visit through the pages from the visit page on screen: a picture and a video from the camera, the X-ray form
+        // when xrayRequested is given (reached as a Botswana visit reaches it), the reason, Submit.
+        public static void SubmitVisit(string reason, string xrayRequested = null)
+        {
+            var visit = WaitShown<Views.Forms.PatientVisitForm>();
+            void Camera(string name, int size)
+            {
+                var path = Path.Combine(Home, name);
+                File.WriteAllBytes(path, Enumerable.Range(0, size).Select(i => (byte)i).ToArray());
+                Environment.SetEnvironmentVariable("MEDIA_STANDIN_FILE", path);
+            }
+            Camera("picture.jpg", 100);
+            Model(visit).TakePictureCommand.Execute(null);
+            Camera("video.mp4", 0x6000);
+            Model(visit).TakeVideoCommand.Execute(null);
+            Environment.SetEnvironmentVariable("MEDIA_STANDIN_FILE", null);
+            Assert.True(Wait(() => (bool)(Model(visit).Attachments.Count == 2)));
+            if (xrayRequested != null)
+            {
+                Model(visit).NextPageCommand.Execute("JalteNia.Views.Forms.SelectFormPage");
+                Model(WaitShown<Views.Forms.SelectFormPage>()).XrayFormCommand.Execute(null);
+                var xray = WaitShown<Views.Forms.XrayFormPage>();
+                Model(xray).entryXrayRequested = xrayRequested;
+                Model(xray).NextPageCommand.Execute("JalteNia.Views.Forms.PatientVisitForm2");
+            }
+            else
+                Model(visit).NextPageCommand.Execute("JalteNia.Views.Forms.PatientVisitForm2");
+            Model(WaitShown<Views.Forms.PatientVisitForm2>()).VisitReason = reason;
+            Assert.True(Wait(() => Dal.PatientVisitForms.GetLastActive()?.VisitReason == reason));
+            Model(Shown).NextPageCommand.Execute("JalteNia.Views.Forms.PatientVisitForm3");
+            Model(WaitShown<Views.Forms.PatientVisitForm3>()).SubmitCommand.Execute(null);
+            Assert.True(Wait(() => Shown is Views.Forms.PatientVisitForm page && page != visit));
+        }
     }
 }

@@ -66,6 +66,10 @@ namespace JalteNia.ViewModels
 
             Security.CurrentUser = user;
             Security.CurrentUserIsPatient = auth.IsPatient;
+            // A new session starts with no site chosen.
+            Security.CurrentSiteID = -1;
+            Security.CurrentSitename = "";
+            Security.CurrentSiteIsBotswanaSite = false;
             Page firstPage;
             if (auth.IsPatient)
             {
