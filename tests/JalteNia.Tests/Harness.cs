@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Android;
 using Android.Content;
@@ -45,6 +46,9 @@ namespace JalteNia.Tests
                     Dal.Conn.DeleteAll<PatientVisitForm>();
                     Dal.Conn.DeleteAll<User>();
                 }
+            // A device runs one App per process: the handlers of the Apps started before go.
+            var connectivity = Plugin.Connectivity.CrossConnectivity.Current;
+            connectivity.GetType().GetField("ConnectivityTypeChanged", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(connectivity, null);
             Plugin.Connectivity.CrossConnectivity.ChangeConnectionTypes(Plugin.Connectivity.Abstractions.ConnectionType.WiFi);
             Environment.SetEnvironmentVariable("MEDIA_STANDIN_FILE", null);
             var context = Android.App.Application.Context;
