@@ -102,6 +102,13 @@ namespace JalteNia.Tests
 
         public static dynamic Model(Page page) => page.BindingContext;
 
+        // The user presses the button with this text.
+        public static void Press(Page page, string text)
+        {
+            var button = Find<Button>(page, b => b.Text == text);
+            button.Command.Execute(button.CommandParameter);
+        }
+
         // Logs in through LoginPage, reached from InitialOptionsPage as the user does.
         public static void Login(string username, string password)
         {

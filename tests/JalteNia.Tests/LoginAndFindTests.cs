@@ -15,12 +15,6 @@ namespace JalteNia.Tests
 {
     public class LoginAndFindTests
     {
-        static void Press(Page page, string text)
-        {
-            var button = Find<Button>(page, b => b.Text == text);
-            button.Command.Execute(button.CommandParameter);
-        }
-
         static ListView List(Page page) => Find<ListView>(page);
 
         static dynamic[] Items(Page page) => List(page).ItemsSource.Cast<dynamic>().ToArray();

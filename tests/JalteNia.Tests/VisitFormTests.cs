@@ -36,12 +36,6 @@ namespace JalteNia.Tests
             tap.Command.Execute(tap.CommandParameter);
         }
 
-        static void Press(Page page, string text)
-        {
-            var button = Find<Button>(page, b => b.Text == text);
-            button.Command.Execute(button.CommandParameter);
-        }
-
         static void Next(PatientVisitForm page) => Tap(Find<Frame>(page, f => f.Content is FAIconLabel l && l.Text == FAIconLabel.Icon.Arrow_Right));
         static XrayFormPage Xray(SelectFormPage page)
         {
