@@ -21,6 +21,15 @@ namespace JalteNia.Tests
 
         static string[] Rows(Page page, string property) => Items(page).Select(i => (string)i.GetType().GetProperty(property).GetValue(i)).ToArray();
 
+        // Browse from the search page: the site list, once all five sites are in it.
+        static SelectSiteForm BrowseSites()
+        {
+            Press(WaitShown<BrowsePatientForm>(), AppResources.Browse);
+            var sites = WaitShown<SelectSiteForm>();
+            Assert.True(Wait(() => Items(sites).Length == 5));
+            return sites;
+        }
+
         static void Pick(Page page, Func<dynamic, bool> match) => List(page).SelectedItem = Items(page).First(match);
 
         static void PointAt(string url)
@@ -121,15 +130,11 @@ namespace JalteNia.Tests
         {
             Start();
             Login("doctor", "doctor1");
-            Press(WaitShown<BrowsePatientForm>(), AppResources.Browse);
-            var sites = WaitShown<SelectSiteForm>();
-            Assert.True(Wait(() => Items(sites).Length == 5));
+            var sites = BrowseSites();
             Assert.Equal(new[] { "Gaborone", "Gaborone West", "Hill Clinic", "Hill Outpost", "North Region" }, Rows(sites, "Name"));
 
             Press(sites, AppResources.Back);
-            Press(WaitShown<BrowsePatientForm>(), AppResources.Browse);
-            sites = WaitShown<SelectSiteForm>();
-            Wait(() => Items(sites).Length == 5);
+            sites = BrowseSites();
             Pick(sites, s => s.Name == "Hill Clinic");
             var select = WaitShown<SelectPatientForm>();
             Assert.True(Wait(() => Items(select).Length == 2));
@@ -154,9 +159,7 @@ namespace JalteNia.Tests
         {
             Start();
             Login("doctor", "doctor1");
-            Press(WaitShown<BrowsePatientForm>(), AppResources.Browse);
-            var sites = WaitShown<SelectSiteForm>();
-            Wait(() => Items(sites).Length == 5);
+            var sites = BrowseSites();
             Pick(sites, s => s.Name == "North Region");
             var select = WaitShown<SelectPatientForm>();
             Assert.True(Wait(() => Find<Label>(select, l => l.Text == AppResources.NoPatientsFound).IsVisible));
@@ -177,10 +180,7 @@ namespace JalteNia.Tests
             var url = first.Urls.First() + "/";
             PointAt(url);
             Login("doctor", "doctor1");
-            var browse = WaitShown<BrowsePatientForm>();
-            Press(browse, AppResources.Browse);
-            Assert.True(Wait(() => Items(WaitShown<SelectSiteForm>()).Length == 5));
-            Press(Shown, AppResources.Back);
+            Press(BrowseSites(), AppResources.Back);
             await first.StopAsync();
 
             var again = CracServer.Server.Build(new[] { "--urls", url.TrimEnd('/'), "--data", data, "--store", dir, "--Logging:LogLevel:Default", "Warning" });
