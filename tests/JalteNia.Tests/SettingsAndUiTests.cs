@@ -117,6 +117,26 @@ namespace JalteNia.Tests
             });
         }
 
+        // A language code .NET refuses, saved by the button and by completing the entry: nothing is stored or thrown, and the
+        // app starts again as before.
+        [Fact]
+        public void SavingAnUnknownLanguageKeepsTheStoredOneAndTheAppStillStarts()
+        {
+            Start();
+            KeepingSettings(() =>
+            {
+                var page = OpenSettings();
+                var stored = Dal.Settings.GetSettings().LanguageCode;
+                Find<Entry>(page).Text = "englsh";
+                Press(page, AppResources.Save);
+                Find<Entry>(page).SendCompleted();
+                Assert.Equal(stored, Dal.Settings.GetSettings().LanguageCode);
+                Start();
+                Assert.IsType<MainPage>(Application.Current.MainPage);
+                Assert.IsType<InitialOptionsPage>(Shown);
+            });
+        }
+
         // Texts of the culture set, English for any other; the culture set is mapped for .NET; an unknown key shows the key.
         [Fact]
         public void LanguageSetMapsTheLocaleAndTextsFallBackToEnglish()

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Windows.Input;
 using JalteNia.DataModels.Models;
 using JalteNia.Views;
@@ -32,11 +33,18 @@ namespace JalteNia.ViewModels
 
         public void SaveSettings()
         {
+            try
+            {
+                Bus.SetLanguage(LanguageCode);
+            }
+            catch (CultureNotFoundException)
+            {
+                return;
+            }
             Setting setting = Dal.Settings.GetSettings() ?? new Setting();
             setting.LanguageCode = LanguageCode;
             setting.UploadOnlyOnWifi = UploadOnlyOnWifi;
             Dal.Settings.SaveChanges(setting);
-            Bus.SetLanguage(LanguageCode);
             Application.Current.MainPage = new MainPage();
         }
     }
