@@ -97,10 +97,10 @@ namespace JalteNia
             {
                 VSAppCenter.TrackEvent("Start Upload Service", new Dictionary<string, string>());
                 Notification.ResetNotificationFailures();
-                var pendingFormUploads = Dal.PatientVisitForms.GetAllPendingUploads();
-                // Files are fetched after forms because an attachment is sent only once every form
-                // with its PostId has been uploaded.
+                // Files are fetched (and compressed) before forms, so the forms' attachments load
+                // with their compressed sources and saving a form does not undo that.
                 var pendingFileUploads = await Bus.GetSortedPendingFileUploads();
+                var pendingFormUploads = Dal.PatientVisitForms.GetAllPendingUploads();
 
                 while ((pendingFormUploads != null && pendingFormUploads.Count > 0) || (pendingFileUploads != null && pendingFileUploads.Count > 0))
                 {
@@ -253,8 +253,8 @@ namespace JalteNia
                         VSAppCenter.TrackError(ex, new Dictionary<string, string> { });
                     }
 
-                    pendingFormUploads = Dal.PatientVisitForms.GetAllPendingUploads();
                     pendingFileUploads = await Bus.GetSortedPendingFileUploads();
+                    pendingFormUploads = Dal.PatientVisitForms.GetAllPendingUploads();
 
                     if ((pendingFormUploads != null && pendingFormUploads.Count > 0) || (pendingFileUploads != null && pendingFileUploads.Count > 0))
                     {

@@ -23,7 +23,7 @@ namespace JalteNia.Tests
     {
         public static readonly string Home = Directory.CreateTempSubdirectory("jaltenia-tests").FullName;
         public static readonly string Store = Path.Combine(Home, "server");
-        static WebApplication server;
+        internal static WebApplication server;
         public static string ServerUrl;
 
         static Harness()
@@ -121,7 +121,7 @@ namespace JalteNia.Tests
 
         // Queues a visit through the pages from the visit page on screen: a picture and a video from the camera, the X-ray form
         // when xrayRequested is given (reached as a Botswana visit reaches it), the reason, Submit.
-        public static void SubmitVisit(string reason, string xrayRequested = null)
+        public static void SubmitVisit(string reason, string xrayRequested = null, int videoSize = 0x6000)
         {
             var visit = WaitShown<Views.Forms.PatientVisitForm>();
             void Camera(string name, int size)
@@ -132,7 +132,7 @@ namespace JalteNia.Tests
             }
             Camera("picture.jpg", 100);
             Model(visit).TakePictureCommand.Execute(null);
-            Camera("video.mp4", 0x6000);
+            Camera("video.mp4", videoSize);
             Model(visit).TakeVideoCommand.Execute(null);
             Environment.SetEnvironmentVariable("MEDIA_STANDIN_FILE", null);
             Assert.True(Wait(() => (bool)(Model(visit).Attachments.Count == 2)));

@@ -6,6 +6,9 @@ using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
 using Android;
+using Microsoft.AspNetCore.Server.Kestrel.Core;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using JalteNia.DataModels.Models;
 using JalteNia.DataModels.Models.FormModels;
 using Plugin.Connectivity;
@@ -139,6 +142,40 @@ namespace JalteNia.Tests
             }
             finally
             {
+                Restore(wait);
+            }
+        }
+
+        // The server takes the referral but refuses the video, over its request size limit: the file is tried until the failure
+        // offers Retry and the pass stops, its row keeping the compressed file; once the server takes it, Retry sends it.
+        [Fact]
+        public void AFileTheServerRefusesKeepsItsCompressedSourceAndRetrySendsIt()
+        {
+            Harness.Start();
+            var limits = Harness.server.Services.GetRequiredService<IOptions<KestrelServerOptions>>().Value.Limits;
+            int referrals = Received("referral"), wait = Notification.failureWaitTimeMilliSeconds, stops = StandIn.ServicesStopped;
+            try
+            {
+                Notification.failureWaitTimeMilliSeconds = 1000;
+                Harness.Login("patient", "patient3");
+                Harness.SubmitVisit("Swollen ankle", videoSize: 31 << 20);
+                Assert.True(StandIn.WaitForServicesToStop(TimeSpan.FromSeconds(60), stops + 1));
+                Assert.Equal(referrals + 1, Received("referral"));
+                var video = Dal.Attachments.GetAllPendingUploads().Single();
+                Assert.True(video.isCompressed && video.source.Contains(".SOEComp") && File.Exists(video.source));
+                var failure = StandIn.Notifications[video.PostId.GetHashCode()];
+                Assert.Equal("Retry", failure.Actions.Single().Title);
+
+                limits.MaxRequestBodySize = null;
+                failure.Actions[0].ActionIntent.Send();
+                Assert.True(StandIn.WaitForServicesToStop(TimeSpan.FromSeconds(60), stops + 2));
+                Assert.True(File.Exists(Path.Combine(Harness.Store, video.PostId, Path.GetFileName(video.source))));
+                Assert.Empty(Dal.Attachments.GetAllPendingUploads());
+                Assert.Empty(Dal.PatientVisitForms.GetAllPendingUploads());
+            }
+            finally
+            {
+                limits.MaxRequestBodySize = 30000000;
                 Restore(wait);
             }
         }
