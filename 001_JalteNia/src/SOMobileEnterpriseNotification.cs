@@ -2,7 +2,9 @@ using System.Collections.Generic;
 
 namespace SOMobileEnterpriseNotification
 {
-    // What a platform shows for one notification, and what it reports back when an action is used.
+    /// <summary>
+    /// What a platform shows for one notification, and what it reports back when an action is used.
+    /// </summary>
     public class NotificationBuider
     {
         public string Title { get; set; }

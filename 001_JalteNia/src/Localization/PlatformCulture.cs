@@ -1,6 +1,8 @@
 namespace JalteNia.Localization
 {
-    // A platform culture name such as "xx-YY" split into its language part.
+    /// <summary>
+    /// A platform culture name such as "xx-YY" split into its language part.
+    /// </summary>
     public class PlatformCulture
     {
         public PlatformCulture(string platformCultureString)

@@ -11,10 +11,14 @@ using Xamarin.Forms;
 
 namespace SOMEnterprise
 {
-    // App-wide steps: language, when to upload, file names, and the upload queue.
+    /// <summary>
+    /// App-wide steps: language, when to upload, file names, and the upload queue.
+    /// </summary>
     public static class Bus
     {
-        // null: the stored language, else the device's.
+        /// <summary>
+        /// null: the stored language, else the device's.
+        /// </summary>
         public static void SetLanguage(string code)
         {
             if (code == null)
@@ -36,7 +40,9 @@ namespace SOMEnterprise
             return setting == null || !setting.UploadOnlyOnWifi || CrossConnectivity.Current.ConnectionTypes.Contains(ConnectionType.WiFi);
         }
 
-        // A path in folder that does not exist yet, e.g. "x.jpg" with afterExtension ".Thumb" gives "x.Thumb.jpg" (or "x.Thumb_1.jpg").
+        /// <summary>
+        /// A path in folder that does not exist yet, e.g. "x.jpg" with afterExtension ".Thumb" gives "x.Thumb.jpg" (or "x.Thumb_1.jpg").
+        /// </summary>
         public static string GetNewFilePath(string source, string folder, string beforeExtension = "", string afterExtension = "")
         {
             string name = Path.GetFileNameWithoutExtension(source) + beforeExtension + afterExtension;
@@ -55,7 +61,9 @@ namespace SOMEnterprise
             File.Delete(a.thumbnail);
         }
 
-        // Pending attachments, compressed (and encrypted again) first when not yet, in upload order.
+        /// <summary>
+        /// Pending attachments, compressed (and encrypted again) first when not yet, in upload order.
+        /// </summary>
         public static async Task<List<Attachment>> GetSortedPendingFileUploads()
         {
             List<Attachment> pending = Dal.Attachments.GetAllPendingUploads();
@@ -71,7 +79,9 @@ namespace SOMEnterprise
             return pending.OrderBy(x => x.PostId).ThenBy(x => x.AttachmentInstanceCount).ToList();
         }
 
-        // Removes the rows of what has been uploaded; a form goes with its X-ray form.
+        /// <summary>
+        /// Removes the rows of what has been uploaded; a form goes with its X-ray form.
+        /// </summary>
         public static void CleanUpDB()
         {
             foreach (PatientVisitForm f in Dal.PatientVisitForms.GetAllCompletedUploads())

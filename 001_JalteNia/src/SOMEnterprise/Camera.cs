@@ -4,7 +4,9 @@ using Plugin.Media.Abstractions;
 
 namespace SOMEnterprise
 {
-    // Photos and videos from the camera or the gallery; null when the user cancels.
+    /// <summary>
+    /// Photos and videos from the camera or the gallery; null when the user cancels.
+    /// </summary>
     public static class Camera
     {
         public static async Task<MediaFile> TakePicture()

@@ -9,7 +9,9 @@ using JalteNia.DataModels.ModelMethods.FormModelMethods;
 
 namespace SOMEnterprise
 {
-    // The app's one database: a shared connection, its locks and a query helper per table.
+    /// <summary>
+    /// The app's one database: a shared connection, its locks and a query helper per table.
+    /// </summary>
     public static class Dal
     {
         public static readonly object dbLock = new object();

@@ -4,7 +4,9 @@ using SOMobileEnterpriseNotification;
 
 namespace SOMEnterprise
 {
-    // Upload outcomes shown to the user; a record that keeps failing stops the pass and offers a retry.
+    /// <summary>
+    /// Upload outcomes shown to the user; a record that keeps failing stops the pass and offers a retry.
+    /// </summary>
     public static class Notification
     {
         public static bool hasFailure;
@@ -30,7 +32,9 @@ namespace SOMEnterprise
             });
         }
 
-        // True when this was the record's last try: the pass should stop.
+        /// <summary>
+        /// True when this was the record's last try: the pass should stop.
+        /// </summary>
         public static bool NotifyFailure(string postId, int id)
         {
             string key = postId + "/" + id;

@@ -11,7 +11,9 @@ using static JalteNia.RestAPI.CRACRequest;
 
 namespace SOMEnterprise
 {
-    // Session state, the device's identity, sign-in tokens and the encryption of local data.
+    /// <summary>
+    /// Session state, the device's identity, sign-in tokens and the encryption of local data.
+    /// </summary>
     public static class Security
     {
         public const string SOEAppDeveloperKey = "JalteNia-Mobile";
@@ -47,7 +49,9 @@ namespace SOMEnterprise
         public static string CurrentSearchTerm { get; set; }
         public static string CurrentPatientInfo { get; private set; }
 
-        // e.g. "Smith, Ann (P-102)"
+        /// <summary>
+        /// e.g. "Smith, Ann (P-102)"
+        /// </summary>
         public static void ChangeCurrentPatient(string first, string last, string visibleId)
         {
             CurrentPatientInfo = last + (string.IsNullOrEmpty(first) ? "" : ", " + first)
@@ -56,10 +60,13 @@ namespace SOMEnterprise
 
         private static readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
 
-        // The user's last token while the server still accepts it, else a new sign-in; null when refused.
+        /// <summary>
+        /// The user's last token while the server still accepts it, else a new sign-in; null when refused.
+        /// </summary>
         public static async Task<string> GetLatestUserAuthToken(User u)
         {
-            string key = u.SOEURL + "\n" + u.Username, token;
+            string key = u.SOEURL + "\n" + u.Username;
+            string token;
             lock (tokens)
             {
                 tokens.TryGetValue(key, out token);
@@ -78,7 +85,9 @@ namespace SOMEnterprise
             return token;
         }
 
-        // AES with a key from the app's passphrase; each output starts with its random IV.
+        /// <summary>
+        /// AES with a key from the app's passphrase; each output starts with its random IV.
+        /// </summary>
         public static class Encryption
         {
             private static readonly byte[] key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("JalteNia on-device data"));

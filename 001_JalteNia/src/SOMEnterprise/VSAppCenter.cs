@@ -5,7 +5,9 @@ using Microsoft.AppCenter.Crashes;
 
 namespace SOMEnterprise
 {
-    // Events and handled errors sent to App Center.
+    /// <summary>
+    /// Events and handled errors sent to App Center.
+    /// </summary>
     public static class VSAppCenter
     {
         public static void TrackEvent(string name, Dictionary<string, string> properties)

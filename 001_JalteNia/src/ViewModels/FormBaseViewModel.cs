@@ -6,7 +6,9 @@ using Xamarin.Forms;
 
 namespace SOMobileEnterprise.Models
 {
-    // Base of the form view models: the activity indicator, the current patient, and moving between pages by type name.
+    /// <summary>
+    /// Base of the form view models: the activity indicator, the current patient, and moving between pages by type name.
+    /// </summary>
     public class FormBaseViewModel : ObservableObject
     {
         private bool _showActivityIndicator;
@@ -47,7 +49,9 @@ namespace SOMobileEnterprise.Models
             }
         }
 
-        // The flyout's Detail when the main page is a FlyoutPage, else the main page.
+        /// <summary>
+        /// The flyout's Detail when the main page is a FlyoutPage, else the main page.
+        /// </summary>
         private static INavigation CurrentNavigation
         {
             get
@@ -57,7 +61,9 @@ namespace SOMobileEnterprise.Models
             }
         }
 
-        // A page of this assembly from its full type name, e.g. "JalteNia.Views.Forms.SelectSiteForm".
+        /// <summary>
+        /// A page of this assembly from its full type name, e.g. "JalteNia.Views.Forms.SelectSiteForm".
+        /// </summary>
         private static Page CreatePage(object pageTypeName)
         {
             return (Page)Activator.CreateInstance(typeof(FormBaseViewModel).Assembly.GetType((string)pageTypeName, true));
