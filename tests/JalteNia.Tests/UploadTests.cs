@@ -153,6 +153,7 @@ namespace JalteNia.Tests
         {
             Harness.Start();
             var limits = Harness.server.Services.GetRequiredService<IOptions<KestrelServerOptions>>().Value.Limits;
+            long? limit = limits.MaxRequestBodySize;
             int referrals = Received("referral"), wait = Notification.failureWaitTimeMilliSeconds, stops = StandIn.ServicesStopped;
             try
             {
@@ -175,7 +176,7 @@ namespace JalteNia.Tests
             }
             finally
             {
-                limits.MaxRequestBodySize = 30000000;
+                limits.MaxRequestBodySize = limit;
                 Restore(wait);
             }
         }
