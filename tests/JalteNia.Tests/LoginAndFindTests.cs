@@ -137,6 +137,8 @@ namespace JalteNia.Tests
             sites = BrowseSites();
             Pick(sites, s => s.Name == "Hill Clinic");
             var select = WaitShown<SelectPatientForm>();
+            List(sites).SelectedItem = null; // a cleared selection opens nothing
+            Assert.Same(select, Shown);
             Assert.True(Wait(() => Items(select).Length == 2));
             Assert.Equal(new[] { "Dlamini, Peter", "Mokoena, Anna" }, Rows(select, "LastAndFirstnameAndSiteName"));
             Assert.NotNull(Find<Label>(select, l => l.Text == "Hill Clinic"));
@@ -152,6 +154,8 @@ namespace JalteNia.Tests
             var form = WaitShown<PatientVisitForm>();
             Assert.Equal("Dlamini, Peter (HC-0102)", Model(form).CurrentPatientInfoDisplay);
             Assert.Equal(102, Security.CurrentPatientID);
+            List(select).SelectedItem = null;
+            Assert.Same(form, Shown);
         }
 
         [Fact]

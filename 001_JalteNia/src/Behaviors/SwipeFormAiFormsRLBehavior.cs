@@ -96,12 +96,9 @@ namespace JalteNia.Behaviors
 
         #endregion
         #region OnDetachingFrom
-        /// <summary>
-        /// The PanUpdated handler stays on panGest after detach; only the recognizer is taken off
-        /// the view.
-        /// </summary>
         protected override void OnDetachingFrom(RepeatableWrapLayout bindable)
         {
+            panGest.PanUpdated -= PanGest_PanUpdated;
             ((View)bindable).GestureRecognizers.Remove(panGest);
         }
         #endregion

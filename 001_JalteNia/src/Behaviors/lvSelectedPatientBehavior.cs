@@ -19,8 +19,10 @@ namespace JalteNia.Behaviors
 
         private void Bindable_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            // When the selection is cleared, SelectedItem is null and the lines below throw.
+            // A cleared selection carries no item and opens nothing.
             SelectPatientFormViewModel.PatientListViewInfo selectedPatient = e.SelectedItem as SelectPatientFormViewModel.PatientListViewInfo;
+            if (selectedPatient == null)
+                return;
             // The ID is set before ChangeCurrentPatient so the patient and the ID agree when it
             // runs.
             Security.CurrentPatientID = selectedPatient.PatientId;

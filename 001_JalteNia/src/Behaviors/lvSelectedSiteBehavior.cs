@@ -19,9 +19,10 @@ namespace JalteNia.Behaviors
 
         private void Bindable_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            // A cleared selection or an item that is not a SiteResponse gives null and the next
-            // line throws.
+            // A cleared selection, or an item that is not a SiteResponse, opens nothing.
             SiteResponse selectedSite = e.SelectedItem as SiteResponse;
+            if (selectedSite == null)
+                return;
             Security.CurrentSiteID = selectedSite.SiteID;
             Security.CurrentSitename = selectedSite.Name;
             Security.CurrentSiteIsBotswanaSite = selectedSite.IsBotswanaSite;

@@ -192,9 +192,9 @@ namespace JalteNia.RestAPI
                 // a null header.
                 imageContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("totalattachments", request.TotalAttachments.ToString()));
                 imageContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("AttachmentInstanceCount", request.AttachmentInstanceCount.ToString()));
-                // Formatted with the current culture's calendar. For example, 14:05:09 UTC on 3
+                // Formatted with the invariant culture's calendar. For example, 14:05:09 UTC on 3
                 // March 2021 is sent as 03-03-2021-14-05-09.
-                imageContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("CaptureDateTimeUTC", request.CaptureDateTimeUTC.ToString("MM-dd-yyyy-HH-mm-ss")));
+                imageContent.Headers.ContentDisposition.Parameters.Add(new NameValueHeaderValue("CaptureDateTimeUTC", request.CaptureDateTimeUTC.ToString("MM-dd-yyyy-HH-mm-ss", System.Globalization.CultureInfo.InvariantCulture)));
                 return await PostAsync<AttachmentResponse, AttachmentRequest>(request, urlEndpoint, multipartFormDataContent);
             }
             catch(Exception e)
@@ -224,7 +224,7 @@ namespace JalteNia.RestAPI
             var endPointFragment = "";
 
             // With no search term, lists patients of the current site. Otherwise site -1 is sent
-            // with a lower-cased term appended unencoded to the query.
+            // with the lower-cased term escaped into the query.
             if (string.IsNullOrEmpty(searchTerm))
             {
                 //Retrieve API Endpoint.
@@ -233,7 +233,7 @@ namespace JalteNia.RestAPI
             else
             {
                 //Retrieve API Endpoint.
-                endPointFragment = "api/v4/patients/" + token + "/-1?By=Search-" + searchTerm.ToLower();
+                endPointFragment = "api/v4/patients/" + token + "/-1?By=Search-" + Uri.EscapeDataString(searchTerm.ToLower());
             }
 
             string urlEndpoint = new Uri(new Uri(Security.SOEURL), endPointFragment).ToString();

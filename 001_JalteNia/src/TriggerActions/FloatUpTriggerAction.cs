@@ -16,11 +16,11 @@ namespace JalteNia.TriggerActions
             {
                 // Animates over 250 ms. The hide case uses 1 ms, so the reset is effectively
                 // instant.
-                await sender.TranslateTo(sender.TranslationX, sender.Y - 1, 250);
+                await sender.TranslateTo(sender.TranslationX, sender.TranslationY - 1, 250);
             }
             else
             {
-                await sender.TranslateTo(sender.TranslationX, sender.Y + 1, 1);
+                await sender.TranslateTo(sender.TranslationX, sender.TranslationY + 1, 1);
             }
         }
     }

@@ -32,7 +32,8 @@ namespace JalteNia.DataModels.ModelMethods
 
 		/// <summary>
 		/// Copies every row of T with its children between the given connections and takes no lock.
-		/// Any exception stops the copy silently, and rows already copied stay in the new database.
+		/// Any exception stops the copy and is thrown on to the caller; rows already copied stay in
+		/// the new database.
 		/// </summary>
 		public void UpdateDatabaseByAppend(SQLiteConnection oldDbConn, SQLiteConnection newDbConn)
 		{
@@ -55,6 +56,7 @@ namespace JalteNia.DataModels.ModelMethods
 			}
 	        catch (Exception)
 	        {
+		        throw;
 	        }
         }
 
@@ -66,7 +68,7 @@ namespace JalteNia.DataModels.ModelMethods
 		{
 			lock (Dal.dbLock)
 			{
-				return Dal.Conn.Delete(GetAllWithChildrenById(id).FirstOrDefault());
+				return Dal.Conn.Delete<T>(id);
 			}
 		}
 

@@ -157,11 +157,11 @@ namespace JalteNia.ViewModels.Forms
             {
                 _isEmptyList = value;
                 RaisePropertyChangedEvent("IsEmptyList");
+                RaisePropertyChangedEvent("IsNotEmptyList");
             }
         }
         /// <summary>
-        /// No change event is raised here; bindings update only when something else raises
-        /// IsEmptyList.
+        /// Its change event is raised by the IsEmptyList setter.
         /// </summary>
         public bool IsNotEmptyList
         {
