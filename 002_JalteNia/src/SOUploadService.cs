@@ -139,9 +139,9 @@ namespace JalteNia
                                 VSAppCenter.TrackEvent("AddToUploadQueue Form", new Dictionary<string, string>() { { "PostId", pf.PostId } });
                                 var referralUploadResponse = await CRACMethods.SubmitPatientVisitForm(refReq, pf.Author);
                                 // The X-ray request is sent only after the referral has been
-                                // accepted with a positive id. If the X-ray upload fails, the form
-                                // stays pending and the referral is submitted again on the next
-                                // pass.
+                                // accepted with a positive id. If the X-ray upload fails, it counts
+                                // as a failure of the form, which stays pending, and the referral is
+                                // submitted again on the next pass.
                                 if (referralUploadResponse != null && referralUploadResponse.ReferralID > 0)
                                 {
                                     if (!xrayUploaded)
@@ -170,6 +170,8 @@ namespace JalteNia
                                             pf.XrayForm.IsUploaded = true;
                                             Dal.PatientVisitForms.SaveChanges(pf);
                                         }
+                                        else if (Notification.NotifyFailure(pf.PostId, pf.Id))
+                                            break;
                                     }
 
                                     // The form is marked uploaded only when both parts have gone
@@ -240,9 +242,11 @@ namespace JalteNia
                                 }
                                 else
                                 {
-                                    // A missing source file is only logged. The row stays pending
-                                    // and is offered again on each pass.
+                                    // A missing source file counts as a failed upload. The row stays
+                                    // pending and is offered again on each pass until its last try.
                                     VSAppCenter.TrackEvent("File Does Not Exist", new Dictionary<string, string>() { { "PostId", a.PostId } });
+                                    if (Notification.NotifyFailure(a.PostId, a.Id))
+                                        break;
                                 }
                             }
                         }

@@ -165,6 +165,8 @@ namespace Android.Media
 
         // The duration (ms) is taken from the file's size, so a copy has the same duration.
         public string ExtractMetadata(MetadataKey key) => key == MetadataKey.Duration ? new FileInfo(path).Length.ToString() : null;
+
+        public void Release() => path = null;
     }
 }
 

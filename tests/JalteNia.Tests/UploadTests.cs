@@ -181,6 +181,45 @@ namespace JalteNia.Tests
             }
         }
 
+        // The server takes the referral but cannot store its X-ray form (a folder stands where the file goes), then a queued
+        // picture's file is gone from the phone: each is tried until the failure offers Retry and the pass stops.
+        [Fact]
+        public void AnXrayTheServerCannotStoreAndAFileGoneFromThePhoneEachEndThePassWithRetry()
+        {
+            Harness.Start();
+            int xrays = Received("xray"), wait = Notification.failureWaitTimeMilliSeconds, stops = StandIn.ServicesStopped;
+            var blocked = Directory.CreateDirectory(Path.Combine(Harness.Store, $"xray-{xrays + 1}.json")).FullName;
+            try
+            {
+                Notification.failureWaitTimeMilliSeconds = 1000;
+                Harness.Login("patient", "patient3");
+                Harness.SubmitVisit("Chest pain", "Chest PA");
+                Assert.True(StandIn.WaitForServicesToStop(TimeSpan.FromSeconds(30), stops + 1));
+                var failure = StandIn.Notifications[Dal.PatientVisitForms.GetAllPendingUploads().Single().PostId.GetHashCode()];
+                Assert.Equal("Retry", failure.Actions.Single().Title);
+                Directory.Delete(blocked);
+                failure.Actions[0].ActionIntent.Send();
+                Assert.True(StandIn.WaitForServicesToStop(TimeSpan.FromSeconds(30), stops + 2));
+                Assert.Equal(xrays + 1, Received("xray"));
+                Assert.Empty(Dal.PatientVisitForms.GetAllPendingUploads());
+
+                CrossConnectivity.ChangeConnectionTypes();
+                Harness.SubmitVisit("Chest pain again");
+                var picture = Dal.Attachments.GetAllPendingUploads().First(a => !a.isVideo);
+                File.Delete(picture.source);
+                CrossConnectivity.ChangeConnectionTypes(ConnectionType.WiFi);
+                Assert.True(StandIn.WaitForServicesToStop(TimeSpan.FromSeconds(30), stops + 3));
+                Assert.Equal("Retry", StandIn.Notifications[picture.PostId.GetHashCode()].Actions.Single().Title);
+                Assert.Equal(picture.Id, Dal.Attachments.GetAllPendingUploads().Single().Id);
+            }
+            finally
+            {
+                if (Directory.Exists(blocked))
+                    Directory.Delete(blocked);
+                Restore(wait);
+            }
+        }
+
         static string ClosedPort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -257,11 +257,18 @@ namespace JalteNia.Droid
             if (File.Exists(path))
             {
                 Android.Media.MediaMetadataRetriever retriever = new Android.Media.MediaMetadataRetriever();
-                retriever.SetDataSource(path);
-                // Duration metadata is in milliseconds, and integer division drops the remainder,
-                // so 12,900 ms becomes 12 seconds. The later comparison is therefore made at
-                // whole-second precision.
-                return TimeSpan.FromSeconds(System.Convert.ToInt32(retriever.ExtractMetadata(Android.Media.MetadataKey.Duration)) / 1000);
+                try
+                {
+                    retriever.SetDataSource(path);
+                    // Duration metadata is in milliseconds, and integer division drops the remainder,
+                    // so 12,900 ms becomes 12 seconds. The later comparison is therefore made at
+                    // whole-second precision.
+                    return TimeSpan.FromSeconds(System.Convert.ToInt32(retriever.ExtractMetadata(Android.Media.MetadataKey.Duration)) / 1000);
+                }
+                finally
+                {
+                    retriever.Release();
+                }
             }
             return new TimeSpan(0);
         }
