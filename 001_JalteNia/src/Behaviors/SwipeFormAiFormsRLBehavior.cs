@@ -41,7 +41,7 @@ namespace JalteNia.Behaviors
         {
             panGest.PanUpdated += PanGest_PanUpdated;
 
-            ((View)bindable).GestureRecognizers.Add(panGest);
+            bindable.GestureRecognizers.Add(panGest);
 
         }
 
@@ -99,7 +99,7 @@ namespace JalteNia.Behaviors
         protected override void OnDetachingFrom(RepeatableWrapLayout bindable)
         {
             panGest.PanUpdated -= PanGest_PanUpdated;
-            ((View)bindable).GestureRecognizers.Remove(panGest);
+            bindable.GestureRecognizers.Remove(panGest);
         }
         #endregion
     }

@@ -40,7 +40,7 @@ namespace JalteNia.Behaviors
         {
             panGest.PanUpdated += PanGest_PanUpdated;
 
-            ((View)bindable).GestureRecognizers.Add(panGest);
+            bindable.GestureRecognizers.Add(panGest);
 
         }
 
@@ -96,7 +96,7 @@ namespace JalteNia.Behaviors
         protected override void OnDetachingFrom(StackLayout bindable)
         {
             panGest.PanUpdated -= PanGest_PanUpdated;
-            ((View)bindable).GestureRecognizers.Remove(panGest);
+            bindable.GestureRecognizers.Remove(panGest);
         }
         #endregion
     }

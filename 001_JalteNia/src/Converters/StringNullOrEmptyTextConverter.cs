@@ -17,7 +17,7 @@ namespace JalteNia.Converters
             // A missing parameter or fewer than three comma-separated parts throws here.
             string[] strParams = (parameter as string).Split(',');
             string resType = strParams[0];
-            string falseText = strParams[1];
+            string falseKey = strParams[1];
             string trueKey = strParams[2];
 
             // StaticResource looks the key up in the application resources; any other source is
@@ -27,35 +27,35 @@ namespace JalteNia.Converters
                 if (string.IsNullOrWhiteSpace(strValue))
                     return Application.Current.Resources[trueKey];
                 else
-                    return Application.Current.Resources[falseText];
+                    return Application.Current.Resources[falseKey];
             }
             else
             {
                 // Type.GetType needs a name it can resolve, usually assembly-qualified; otherwise
                 // it returns null and the next line throws.
                 Type type = Type.GetType(resType);
-                var fields = type.GetProperties();
+                var properties = type.GetProperties();
                 // Stays empty when no property matches the chosen name.
                 string retString = "";
 
                 if (string.IsNullOrWhiteSpace(strValue))
                 {
-                    foreach (var field in fields)
+                    foreach (var property in properties)
                     {
-                        if (field.Name == trueKey)
+                        if (property.Name == trueKey)
                         {
-                            retString = (string)field.GetValue(type);
+                            retString = (string)property.GetValue(type);
                             break;
                         }
                     }
                 }
                 else
                 {
-                    foreach (var field in fields)
+                    foreach (var property in properties)
                     {
-                        if (field.Name == falseText)
+                        if (property.Name == falseKey)
                         {
-                            retString = (string)field.GetValue(type);
+                            retString = (string)property.GetValue(type);
                             break;
                         }
                     }

@@ -37,7 +37,7 @@ namespace JalteNia.Droid
             return System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
         }
 
-        private string defaultLanguageCode = "en";
+        private string currentLanguageCode = "en";
         public CultureInfo GetDefaultCultureInfo()
         {
 
@@ -73,12 +73,12 @@ namespace JalteNia.Droid
             System.Threading.Thread.CurrentThread.CurrentUICulture = ci;
             // Later GetCurrentCultureInfo calls resolve from this name instead of the device
             // locale.
-            defaultLanguageCode = ci.Name;
+            currentLanguageCode = ci.Name;
         }
 
         public CultureInfo GetCurrentCultureInfo()
         {
-            var androidLanguage = defaultLanguageCode;
+            var androidLanguage = currentLanguageCode;
             var netLanguage = AndroidToDotnetLanguage(androidLanguage.Replace("_", "-")); // find it in the list below    
             CultureInfo cultureInfo = null;
             try

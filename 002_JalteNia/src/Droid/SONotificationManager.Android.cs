@@ -20,8 +20,6 @@ namespace JalteNia.Droid
 			// Android 8 and later a notification on an unregistered channel is not shown.
 			var builder = new AndroidX.Core.App.NotificationCompat.Builder(mActivity, "com.miteren.SOMHorizon");
 
-			var resultIntent = new Intent(mActivity, typeof(MainActivity));
-
 			builder.SetContentIntent(null);
 
 			var notificationBuilder = builder.SetSmallIcon(Resource.Drawable.icon)
@@ -108,12 +106,10 @@ namespace JalteNia.Droid
 			/// Passes the extras set on each button intent to the shared app logic; missing extras
 			/// arrive as null or false.
 			/// </summary>
-			public override void OnReceive(Context arg0, Intent intent)
+			public override void OnReceive(Context context, Intent intent)
 			{
 				if (intent != null)
 				{
-
-					var activity = Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity;
 
 					// Handle the notification button response
 					SOMEnterprise.Notification.HandleNotificationResponse(new SOMobileEnterpriseNotification.NotificationResponse

@@ -16,11 +16,10 @@ namespace JalteNia.DataModels.ModelMethods
         {
             lock (Dal.dbLock)
             {
-                User user = Dal
+                return Dal
                     .Conn
                     .GetAllWithChildren<User>(x => x.Username == username && x.SOEURL == soeURL, true)
                     .FirstOrDefault();
-                return user;
             }
         }
     }

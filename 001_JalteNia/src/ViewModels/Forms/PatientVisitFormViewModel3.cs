@@ -64,7 +64,7 @@ namespace JalteNia.ViewModels.Forms
             Dal.PatientVisitForms.SaveChanges(pForm); // a save to flush the array with the additional info
 
             // now loop through the attachments and set the same base info.
-            int accountant = 0;
+            int counter = 0;
             foreach (Attachment att in pForm.Attachments)
             {
                 att.PostId = pForm.PostId;
@@ -72,7 +72,7 @@ namespace JalteNia.ViewModels.Forms
                 att.Author = pForm.Author;
                 att.TotalAttachments = pForm.Attachments.Count();
                 // Pre-increment numbers the attachments 1..N, matching TotalAttachments N.
-                att.AttachmentInstanceCount = ++accountant; // starts at 1...
+                att.AttachmentInstanceCount = ++counter; // starts at 1...
                 Dal.Attachments.SaveChanges(att);
             }
 

@@ -46,8 +46,7 @@ namespace JalteNia.ViewModels.Forms
         }
         private async void OpenXrayForm()
         {
-            string formToGo = "JalteNia.Views.Forms.XrayFormPage";
-            NextPage(formToGo);
+            NextPage("JalteNia.Views.Forms.XrayFormPage");
         }
 
 

@@ -275,7 +275,7 @@ namespace JalteNia.Views.Forms {
         private static string Translate(string key) {
             // Passes a null service provider, so TranslateExtension must not rely on one when only
             // Text is set.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
     }
 }

@@ -76,7 +76,7 @@ namespace JalteNia.Droid.MP4TranscoderStretegies
             // with longerLength 1280 gives 1280 / 1.333 = 960.
             if ((longer * 9) != (shorter * 16))
             {
-                double d = double.Parse((width).ToString()) / double.Parse((height).ToString());
+                double d = (double)width / height;
                 outHeight = Convert.ToInt32(outWidth / d);
             }
 
